@@ -48,11 +48,12 @@ public class Apple : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        // At home the apple is parked at awarded_pos. Clearing collected makes Update release the
-        // cow on its next run.
+        // At home the apple is parked at awarded_pos and releases its cow. It stays collected, so no
+        // cow goes for it again.
         if (other.CompareTag("cow_home"))
         {
-            collected = false;
+            cow_ref.has_apple = false;
+            cow_ref = null;
             follow_pos = awarded_pos;
             transform.position = awarded_pos;
         }

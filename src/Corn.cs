@@ -48,14 +48,15 @@ public class Corn : MonoBehaviour
     
     
     /// <summary>
-    /// Reaching chicken_home parks the corn at awarded_pos and clears collected, which releases the
-    /// carrier on the next Update.
+    /// Reaching chicken_home parks the corn at awarded_pos and releases the carrier. The corn stays
+    /// collected, so no chicken goes for it again.
     /// </summary>
     private void OnTriggerEnter2D(Collider2D other) 
     {
         if (other.CompareTag("chicken_home"))
         {
-            collected = false;
+            chicken_ref.has_corn = false;
+            chicken_ref = null;
             follow_pos = awarded_pos;
             transform.position = awarded_pos;
         }
