@@ -44,7 +44,8 @@ public static class Program
         {
             manager.ReturnToMainMenu();
         }
-        else if (_words[0] == "key" && _words.Length == 2 && System.Enum.TryParse(_words[1], out KeyCode key))
+        else if (_words[0] == "key" && _words.Length == 2 && System.Enum.TryParse(_words[1], out KeyCode key)
+            && System.Enum.IsDefined(key))
         {
             Input.PressKey(key);
         }

@@ -145,13 +145,29 @@ public class GameTests
     }
 
     [Fact]
+    public void A_free_chicken_not_in_rescue_frees_no_one_but_the_player_does()
+    {
+        var game = StartGame();
+        var jailed = game.chickens[1];
+        jailed.transform.position = new Vector3(3f, 0f, 0f);
+        Touch(game.cows[0], jailed);
+        game.chickens[2].current_state = Chicken.State.GUARD;
+        Touch(game.chickens[2], jailed);
+        Assert.Equal(Chicken.State.PRISON, jailed.current_state);
+
+        Touch(game.chickens[0], jailed);
+        Assert.Equal(Chicken.State.RETURN_HOME, jailed.current_state);
+        Assert.Equal(Chicken.State.RETURN_HOME, game.chickens[0].current_state);
+    }
+
+    [Fact]
     public void The_player_steers_switches_chickens_and_gets_no_input_while_jailed()
     {
         var game = StartGame();
         var control = Object.FindObjectOfType<PlayerController>();
         Input.SetAxis("Vertical", -1f);
         Frames(10);
-        Assert.Equal(new Vector3(-6f, 3.6f, 0f).y, game.chickens[0].transform.position.y, 3);
+        Assert.Equal(3.6f, game.chickens[0].transform.position.y, 3);
 
         Input.PressKey(KeyCode.Alpha2);
         Frames(2);
