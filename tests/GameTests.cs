@@ -52,6 +52,15 @@ public class GameTests
         Engine.RunFrame();
     }
 
+    /// <summary>
+    /// Puts the chicken on the cow half and a cow on it.
+    /// </summary>
+    static void Jail(GameManager _game, Chicken _chicken)
+    {
+        _chicken.transform.position = new Vector3(3f, 0f, 0f);
+        Touch(_game.cows[0], _chicken);
+    }
+
     [Fact]
     public void Play_opens_the_game_and_quit_quits()
     {
@@ -130,8 +139,7 @@ public class GameTests
     {
         var game = StartGame();
         var jailed = game.chickens[1];
-        jailed.transform.position = new Vector3(3f, 0f, 0f);
-        Touch(game.cows[0], jailed);
+        Jail(game, jailed);
         Frames(1);
         var rescuer = game.chickens[2];
         Assert.Equal(Chicken.State.RESCUE, rescuer.current_state);
@@ -149,8 +157,7 @@ public class GameTests
     {
         var game = StartGame();
         var jailed = game.chickens[1];
-        jailed.transform.position = new Vector3(3f, 0f, 0f);
-        Touch(game.cows[0], jailed);
+        Jail(game, jailed);
         game.chickens[2].current_state = Chicken.State.GUARD;
         Touch(game.chickens[2], jailed);
         Assert.Equal(Chicken.State.PRISON, jailed.current_state);
@@ -177,8 +184,7 @@ public class GameTests
         Vector3 above = game.chickens[1].transform.position + new Vector3(0f, 0.6f, 0f);
         Assert.Equal(above, control.indicator.transform.position);
 
-        game.chickens[1].transform.position = new Vector3(3f, 0f, 0f);
-        Touch(game.cows[0], game.chickens[1]);
+        Jail(game, game.chickens[1]);
         Input.SetAxis("Horizontal", 1f);
         Frames(10);
         Assert.Equal(game.chickens[1].prison_pos_a, game.chickens[1].transform.position);
@@ -233,8 +239,7 @@ public class GameTests
         Assert.Equal(new[] { Chicken.State.IDLE, Chicken.State.GET_FLAG, Chicken.State.GUARD, Chicken.State.GUARD },
             game.chickens.ConvertAll(chicken => chicken.current_state));
 
-        game.chickens[1].transform.position = new Vector3(3f, 0f, 0f);
-        Touch(game.cows[0], game.chickens[1]);
+        Jail(game, game.chickens[1]);
         Frames(1);
         Assert.Equal(new[] { Chicken.State.IDLE, Chicken.State.PRISON, Chicken.State.RESCUE, Chicken.State.RESCUE },
             game.chickens.ConvertAll(chicken => chicken.current_state));
@@ -265,8 +270,7 @@ public class GameTests
         for (int i = 0; i < 4; i++)
         {
             var chicken = game.chickens[order[i]];
-            chicken.transform.position = new Vector3(3f, 0f, 0f);
-            Touch(game.cows[0], chicken);
+            Jail(game, chicken);
             Assert.Equal(spots[i], chicken.transform.position);
         }
         Frames(1);
