@@ -119,16 +119,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Calls the message on every behaviour of this object that has a method of that name, as
-        /// Unity does with Awake, Start, Update and the contact messages, private ones included.
+        /// Sends a contact message to every behaviour of this object.
         /// </summary>
         internal void SendMessage(string _message, object _argument)
         {
-            foreach (var behaviour in gameObject.components.ToArray())
+            foreach (var component in gameObject.components)
             {
-                if (behaviour is MonoBehaviour)
+                if (component is MonoBehaviour behaviour)
                 {
-                    ((MonoBehaviour)behaviour).Receive(_message, _argument);
+                    behaviour.Receive(_message, _argument);
                 }
             }
         }
@@ -143,6 +142,10 @@ namespace UnityEngine
     {
         internal bool started;
 
+        /// <summary>
+        /// Calls the method of that name if the script has one, private ones included, as Unity
+        /// does with Awake, Start, Update and the contact messages.
+        /// </summary>
         internal void Receive(string _message, object _argument)
         {
             var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
