@@ -35,13 +35,13 @@ public class Chicken : MonoBehaviour
         body = GetComponent<Rigidbody2D>();
         look_dir = GetComponent<SpriteRenderer>();
 
-        // Children are tried in order and the first that returns true ends the tick, so the player
-        // check must stay first and prison must come before every movement branch. The final
-        // ChickenIdle catches IDLE and any state with no branch.
+        // Children are tried in order and the first that returns true ends the tick, so prison
+        // must stay first, ahead of the player check, for a jailed player to be frozen too. The
+        // final ChickenIdle catches IDLE and any state with no branch.
         root_node =
             new ChickenSelector(new List<ChickenNode> {
-                new ChickenSequence(new List<ChickenNode> { new IsPlayerControlled(), new ChickenIdle() }),
                 new ChickenSequence(new List<ChickenNode> { new ChickenIsInState(State.PRISON), new ChickenPrison() }),
+                new ChickenSequence(new List<ChickenNode> { new IsPlayerControlled(), new ChickenIdle() }),
                 new ChickenSequence(new List<ChickenNode> { new ChickenIsInState(State.GET_FLAG), new ChickenGetFlag() }),
                 new ChickenSequence(new List<ChickenNode> { new ChickenIsInState(State.RETURN_HOME), new ChickenReturnHome() }),
                 new ChickenSequence(new List<ChickenNode> { new ChickenIsInState(State.RESCUE), new ChickenRescue() }),

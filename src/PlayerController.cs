@@ -37,9 +37,10 @@ public class PlayerController : MonoBehaviour
         }
 
         // A jailed player gets no input. Its own Update then runs the prison branch, which keeps
-        // it Static.
+        // it Static. Once free it is set Dynamic here, since its tree never runs ReturnHome.
         if (player.current_state != Chicken.State.PRISON)
         {
+            player.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Dynamic;
             player.GetComponent<Rigidbody2D>().velocity = direction * player.speed;
 
             int corn_available = player.fellow_chickens.FindAll(chicken =>

@@ -188,6 +188,11 @@ public class GameTests
         Input.SetAxis("Horizontal", 1f);
         Frames(10);
         Assert.Equal(game.chickens[1].prison_pos_a, game.chickens[1].transform.position);
+        Assert.Equal(RigidbodyType2D.Static, game.chickens[1].body.bodyType);
+
+        Touch(game.chickens[2], game.chickens[1]);
+        Frames(10);
+        Assert.True(game.chickens[1].transform.position.x > game.chickens[1].prison_pos_a.x);
     }
 
     [Fact]
