@@ -70,22 +70,22 @@ public class Chicken : MonoBehaviour
 
         // Counts teammates on the cow half (x > 0) who are not jailed, including this chicken if
         // it is in its own list. While any are over there, the rest are held to their own half.
-        int corn_available = fellow_chickens.FindAll(chicken => 
+        int chickens_across = fellow_chickens.FindAll(chicken => 
             chicken.transform.position.x > 0f && chicken.current_state != State.PRISON).Count;
 
-        if (!player_controlled && corn_available > 0 && current_state != State.PRISON &&
+        if (!player_controlled && chickens_across > 0 && current_state != State.PRISON &&
             current_state != State.RETURN_HOME)
         {
             // The home half ends at -0.1 rather than 0, so a held chicken never reaches x > 0.
-            // That keeps it out of reach of cow tagging and out of its own corn_available count.
+            // That keeps it out of reach of cow tagging and out of its own chickens_across count.
             float min_x = -13.4f;
             float max_x = -0.1f;
             float min_y = -7.4f;
             float max_y = 7.4f;
-            Vector2 corn_clamped_position = body.position;
-            corn_clamped_position.x = Mathf.Clamp(corn_clamped_position.x, min_x, max_x);
-            corn_clamped_position.y = Mathf.Clamp(corn_clamped_position.y, min_y, max_y);
-            body.position = corn_clamped_position;
+            Vector2 clamped_position = body.position;
+            clamped_position.x = Mathf.Clamp(clamped_position.x, min_x, max_x);
+            clamped_position.y = Mathf.Clamp(clamped_position.y, min_y, max_y);
+            body.position = clamped_position;
         }
         else
         {
@@ -93,10 +93,10 @@ public class Chicken : MonoBehaviour
             float max_x = 13.4f;
             float min_y = -7.4f;
             float max_y = 7.4f;
-            Vector2 corn_clamped_position = body.position;
-            corn_clamped_position.x = Mathf.Clamp(corn_clamped_position.x, min_x, max_x);
-            corn_clamped_position.y = Mathf.Clamp(corn_clamped_position.y, min_y, max_y);
-            body.position = corn_clamped_position;
+            Vector2 clamped_position = body.position;
+            clamped_position.x = Mathf.Clamp(clamped_position.x, min_x, max_x);
+            clamped_position.y = Mathf.Clamp(clamped_position.y, min_y, max_y);
+            body.position = clamped_position;
         }
 
         // The state is picked before the tree runs so the branch taken matches this frame's state.
@@ -120,17 +120,17 @@ public class Chicken : MonoBehaviour
 
         int prison_count = fellow_chickens.FindAll(chicken => chicken.current_state == State.PRISON).Count;
         int flag_count = fellow_chickens.FindAll(chicken => chicken.current_state == State.GET_FLAG).Count;
-        int corn_count = fellow_chickens.FindAll(chicken =>
+        int chickens_across = fellow_chickens.FindAll(chicken =>
             chicken.transform.position.x > 0f && chicken.current_state != State.PRISON).Count;
 
         // Rescue only when no one is raiding and no one is on the cow half. Otherwise the first
         // chicken to get here takes GET_FLAG, and the others see flag_count > 0 and guard.
-        if (prison_count > 0 && flag_count == 0 && corn_count == 0)
+        if (prison_count > 0 && flag_count == 0 && chickens_across == 0)
         {
             current_state = State.RESCUE;
             return;
         }
-        if (flag_count == 0 && corn_count == 0)
+        if (flag_count == 0 && chickens_across == 0)
         {
             current_state = State.GET_FLAG;
             return;

@@ -59,17 +59,17 @@ public class Cow : MonoBehaviour
 
         // Counts teammates on the chicken half (x < 0) who are not jailed. While any are there,
         // the rest are held to x ≥ 0.1, away from the 0 line where chickens can tag them.
-        int chicken_available = fellow_cows.FindAll(cow => cow.transform.position.x < 0f && cow.current_state != State.PRISON).Count;
-        if(chicken_available > 0 && current_state != State.PRISON && current_state != State.RETURN_HOME)
+        int cows_across = fellow_cows.FindAll(cow => cow.transform.position.x < 0f && cow.current_state != State.PRISON).Count;
+        if(cows_across > 0 && current_state != State.PRISON && current_state != State.RETURN_HOME)
         {
             float min_x = 0.1f;
             float max_x = 13.4f;
             float min_y = -7.4f;
             float max_y = 7.4f;
-            Vector2 chicken_clamped_position = body.position;
-            chicken_clamped_position.x = Mathf.Clamp(chicken_clamped_position.x, min_x, max_x);
-            chicken_clamped_position.y = Mathf.Clamp(chicken_clamped_position.y, min_y, max_y);
-            body.position = chicken_clamped_position;
+            Vector2 clamped_position = body.position;
+            clamped_position.x = Mathf.Clamp(clamped_position.x, min_x, max_x);
+            clamped_position.y = Mathf.Clamp(clamped_position.y, min_y, max_y);
+            body.position = clamped_position;
         }
         else
         {
@@ -77,10 +77,10 @@ public class Cow : MonoBehaviour
             float max_x = 13.4f;
             float min_y = -7.4f;
             float max_y = 7.4f;
-            Vector2 chicken_clamped_position = body.position;
-            chicken_clamped_position.x = Mathf.Clamp(chicken_clamped_position.x, min_x, max_x);
-            chicken_clamped_position.y = Mathf.Clamp(chicken_clamped_position.y, min_y, max_y);
-            body.position = chicken_clamped_position;
+            Vector2 clamped_position = body.position;
+            clamped_position.x = Mathf.Clamp(clamped_position.x, min_x, max_x);
+            clamped_position.y = Mathf.Clamp(clamped_position.y, min_y, max_y);
+            body.position = clamped_position;
         }
 
         UpdateState(); 
@@ -101,17 +101,17 @@ public class Cow : MonoBehaviour
 
         int prison_count = fellow_cows.FindAll(cow => cow.current_state == State.PRISON).Count;
         int flag_count = fellow_cows.FindAll(cow => cow.current_state == State.GET_FLAG).Count;
-        int apple_count = fellow_cows.FindAll(cow =>
+        int cows_across = fellow_cows.FindAll(cow =>
             cow.transform.position.x < 0f && cow.current_state != State.PRISON).Count;
 
         // Rescue only when no one is raiding and no cow is across. Otherwise the first cow here
         // raids and the others see flag_count > 0 and guard.
-        if (prison_count > 0 && flag_count == 0 && apple_count == 0)
+        if (prison_count > 0 && flag_count == 0 && cows_across == 0)
         {
             current_state = State.RESCUE;
             return;
         }
-        if (flag_count == 0 && apple_count == 0)
+        if (flag_count == 0 && cows_across == 0)
         {
             current_state = State.GET_FLAG;
             return;

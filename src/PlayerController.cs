@@ -43,21 +43,21 @@ public class PlayerController : MonoBehaviour
             player.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Dynamic;
             player.GetComponent<Rigidbody2D>().velocity = direction * player.speed;
 
-            int corn_available = player.fellow_chickens.FindAll(chicken =>
+            int chickens_across = player.fellow_chickens.FindAll(chicken =>
             chicken.transform.position.x > 0f && chicken.current_state != Chicken.State.PRISON).Count;
 
             // This uses the same half-field rule as Chicken.Update, so the player is also held
             // home while a teammate is across. The count can include the player itself.
-            if (corn_available > 0 && player.current_state != Chicken.State.RETURN_HOME)
+            if (chickens_across > 0 && player.current_state != Chicken.State.RETURN_HOME)
             {
                 float min_x = -13.4f;
                 float max_x = -0.1f;
                 float min_y = -7.4f;
                 float max_y = 7.4f;
-                Vector2 corn_clamped_position = player.GetComponent<Rigidbody2D>().position;
-                corn_clamped_position.x = Mathf.Clamp(corn_clamped_position.x, min_x, max_x);
-                corn_clamped_position.y = Mathf.Clamp(corn_clamped_position.y, min_y, max_y);
-                player.GetComponent<Rigidbody2D>().position = corn_clamped_position;
+                Vector2 clamped_position = player.GetComponent<Rigidbody2D>().position;
+                clamped_position.x = Mathf.Clamp(clamped_position.x, min_x, max_x);
+                clamped_position.y = Mathf.Clamp(clamped_position.y, min_y, max_y);
+                player.GetComponent<Rigidbody2D>().position = clamped_position;
             }
             else
             {
@@ -65,10 +65,10 @@ public class PlayerController : MonoBehaviour
                 float max_x = 13.4f;
                 float min_y = -7.4f;
                 float max_y = 7.4f;
-                Vector2 corn_clamped_position = player.GetComponent<Rigidbody2D>().position;
-                corn_clamped_position.x = Mathf.Clamp(corn_clamped_position.x, min_x, max_x);
-                corn_clamped_position.y = Mathf.Clamp(corn_clamped_position.y, min_y, max_y);
-                player.GetComponent<Rigidbody2D>().position = corn_clamped_position;
+                Vector2 clamped_position = player.GetComponent<Rigidbody2D>().position;
+                clamped_position.x = Mathf.Clamp(clamped_position.x, min_x, max_x);
+                clamped_position.y = Mathf.Clamp(clamped_position.y, min_y, max_y);
+                player.GetComponent<Rigidbody2D>().position = clamped_position;
             }
         }
         // The indicator floats 0.6 units above whichever chicken is controlled, and follows it
