@@ -303,7 +303,7 @@ public class Chicken : MonoBehaviour
                 }
                 if (has_corn)
                 {
-                    // The corn is released before the clear so that Corn (not shown here) sees it
+                    // The corn is released before the clear so that Corn sees it
                     // is free, and it is sent back to its start.
                     has_corn = false;
                     collected_corn.collected = false;

@@ -15,10 +15,10 @@ public class PlayerController : MonoBehaviour
     /// The index must be within playable_chickens. The old chicken goes back to the tree and picks
     /// its own state on its next Update.
     /// </summary>
-    void SwitchChicken(int _chicken)
+    void SwitchChicken(int _index)
     {
         player.player_controlled = false;
-        player = playable_chickens[_chicken];
+        player = playable_chickens[_index];
         player.player_controlled = true;
         GameManager.instance.player_ref = player;
     }
