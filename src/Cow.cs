@@ -244,7 +244,7 @@ public class Cow : MonoBehaviour
                 current_state = State.PRISON;
                 // This count may include this cow, whose state is already PRISON. With a count of
                 // 4 or more, no prison position is used.
-                int prison_count = fellow_cows.FindAll(cows => cows.current_state == State.PRISON).Count;
+                int prison_count = fellow_cows.FindAll(cow => cow.current_state == State.PRISON).Count;
                 switch (prison_count)
                 {
                     case 0: transform.position = prison_pos_a; break;
