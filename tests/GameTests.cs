@@ -6,7 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The jobs in shared/JOBS.md, played on the scenes that the example registers.
+/// The game's rules, played on the scenes that the example registers.
 /// </summary>
 public class GameTests
 {
